@@ -4,8 +4,8 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using DialerSupport;
-using TorlevikApi;
-using TorlevikUi;
+using MercatorApi;
+using MercatorUi;
 
 namespace LanroTra
 {
@@ -13,7 +13,7 @@ namespace LanroTra
     /// Edits the dialer settings held in ClassAsteriskDialer's static members. OK writes them back,
     /// and Cancel closes without changing them.
     /// </summary>
-    public class Params : TorlevikUi._BaseClasses.BaseForm
+    public class Params : MercatorUi._BaseClasses.BaseForm
     {
         /// <summary>
         /// Hides Form.CancelButton. InitializeComponent assigns this button to base.CancelButton,
@@ -306,7 +306,7 @@ namespace LanroTra
                             // The type is set after AddWithValue, overriding the type inferred
                             // from the value.
                             command.Parameters.AddWithValue(StringTable.Get(1402), key).SqlDbType = SqlDbType.Char;
-                            command.Parameters.AddWithValue(StringTable.Get(1413), TorlevikUi.Forms.Param.ParamOptionsForm.ParamPosStem()).SqlDbType = SqlDbType.Char;
+                            command.Parameters.AddWithValue(StringTable.Get(1413), MercatorUi.Forms.Param.ParamOptionsForm.ParamPosStem()).SqlDbType = SqlDbType.Char;
                             command.Parameters.AddWithValue(StringTable.Get(1424), Globals.ParamPos[key]).SqlDbType = SqlDbType.Char;
                             Api.SqlExec(Globals.RepData, command);
                         }
