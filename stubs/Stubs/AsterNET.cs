@@ -75,14 +75,8 @@ namespace AsterNET.Manager
             var actionId = (++lastActionId).ToString();
             AmiPacket.Write(writer, fields.Concat(new[] { "ActionID", actionId }).ToArray());
             var reply = Task.Run(() => ReadReply(actionId));
-            try
-            {
-                if (reply.Wait(timeout)) return reply.Result;
-            }
-            catch (AggregateException exception)
-            {
-                throw exception.InnerException;
-            }
+            // The wait handle, unlike Task.Wait, never runs the read on this thread past the timeout.
+            if (((IAsyncResult)reply).AsyncWaitHandle.WaitOne(timeout)) return reply.GetAwaiter().GetResult();
             Close();
             throw new TimeoutException("Timeout waiting for the response to " + fields[1]);
         }
