@@ -77,9 +77,13 @@ public class DialerTests
         var from = ServerLogLength();
         textBoxTel.Text = "201";
         DialButton(textBoxTel).PerformClick();
-        var log = WaitForLogoff(from);
+        var log = WaitForLogoff(from, pump: false);
+        // The stop dialog belongs to the UI thread: it shows only once this thread pumps the worker's completion.
+        var beforePump = stop.ToString();
+        for (var deadline = DateTime.Now.AddSeconds(10); stop.ToString() == "" && DateTime.Now < deadline; Thread.Sleep(20)) Application.DoEvents();
         ClassAsteriskDialer.Password = "secret";
         Console.SetError(standardError);
+        Assert.Equal("", beforePump);
         Assert.Equal("Authentication failed", stop.ToString().Trim());
         Assert.DoesNotContain("Originate", log);
     }
@@ -171,13 +175,13 @@ public class DialerTests
     }
 
     /// <summary>
-    /// Pumps the form's messages until the server has printed a Logoff after the given point of its log.
+    /// Pumps the form's messages, unless told not to, until the server has printed a Logoff after the given point of its log.
     /// </summary>
-    private static string WaitForLogoff(int from)
+    private static string WaitForLogoff(int from, bool pump = true)
     {
         for (var deadline = DateTime.Now.AddSeconds(10); DateTime.Now < deadline; Thread.Sleep(20))
         {
-            Application.DoEvents();
+            if (pump) Application.DoEvents();
             string log;
             lock (ServerLog) log = ServerLog.ToString().Substring(from);
             if (log.Contains("Logoff:")) return log;

@@ -63,7 +63,7 @@ public static class ClassAsteriskDialer
         }
     }
 
-    internal static ManagerConnection CreateConnection()
+    internal static ManagerConnection CreateConnection(DialWorker dialWorker)
     {
         var managerConnection = new ManagerConnection(Host, Port, Username, Password);
         try
@@ -73,7 +73,7 @@ public static class ClassAsteriskDialer
         }
         catch (Exception exception)
         {
-            Dialogs.Stop(exception.Message);
+            dialWorker.ErrorMessage = exception.Message;
             managerConnection.Logoff();
             return null;
         }
@@ -150,7 +150,7 @@ public static class ClassAsteriskDialer
     private static void DoWork(object sender, DoWorkEventArgs e)
     {
         var dialWorker = (DialWorker)sender;
-        var ManagerConnection = CreateConnection();
+        var ManagerConnection = CreateConnection(dialWorker);
         if (ManagerConnection == null)
         {
         }
@@ -189,7 +189,8 @@ public static class ClassAsteriskDialer
         var dialWorker = (DialWorker)sender;
         dialWorker.DoWork -= DoWork;
         dialWorker.RunWorkerCompleted -= RunWorkerCompleted;
-        // This runs after DoWork has finished, so errors it recorded are reported here.
+        // This runs on the UI thread after DoWork has finished, so errors it recorded or threw are reported here.
+        if (e.Error != null) Dialogs.Stop(e.Error.Message);
         if (!string.IsNullOrEmpty(dialWorker.ErrorMessage)) Dialogs.Stop(dialWorker.ErrorMessage);
         dialWorker.Dispose();
     }
