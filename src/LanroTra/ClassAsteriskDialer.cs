@@ -85,8 +85,7 @@ public static class ClassAsteriskDialer
     /// </summary>
     public static void PrepareTextBox(MovableTextBox textBoxTel)
     {
-        var img = ImageResources.tinyphone;
-        textBoxTel.ButtonCustom.Image = img;
+        textBoxTel.ButtonCustom.Image = ImageResources.tinyphone;
         var item = new MenuItem(_Divers.Iif_langue(Globals.Langue, "Telephonic number dialing", "Composition du numéro de téléphone", "Marcado del numero de teléfono"), menuEvent);
         textBoxTel.ContextMenu.MenuItems.AddRange(new MenuItem[]
                                                   {
@@ -172,7 +171,7 @@ public static class ClassAsteriskDialer
             originateAction.Timeout = TimeoutSeconds * 1000;
             try
             {
-                var managerResponse = ManagerConnection.SendAction(originateAction, TimeoutSeconds * 1000);
+                ManagerConnection.SendAction(originateAction, TimeoutSeconds * 1000);
             }
             catch (Exception exception)
             {
