@@ -149,11 +149,8 @@ public static class ClassAsteriskDialer
     private static void DoWork(object sender, DoWorkEventArgs e)
     {
         var dialWorker = (DialWorker)sender;
-        var ManagerConnection = CreateConnection(dialWorker);
-        if (ManagerConnection == null)
-        {
-        }
-        else
+        var managerConnection = CreateConnection(dialWorker);
+        if (managerConnection != null)
         {
             var originateAction = new OriginateAction();
             originateAction.Channel = Channel;
@@ -162,7 +159,7 @@ public static class ClassAsteriskDialer
             originateAction.Exten = e.Argument.ToString();
             if (originateAction.Exten == "")
             {
-                ManagerConnection.Logoff();
+                managerConnection.Logoff();
                 return;
             }
             originateAction.Priority = "1";
@@ -171,7 +168,7 @@ public static class ClassAsteriskDialer
             originateAction.Timeout = TimeoutSeconds * 1000;
             try
             {
-                ManagerConnection.SendAction(originateAction, TimeoutSeconds * 1000);
+                managerConnection.SendAction(originateAction, TimeoutSeconds * 1000);
             }
             catch (Exception exception)
             {
@@ -179,7 +176,7 @@ public static class ClassAsteriskDialer
             }
 
             // Every path after a successful login ends with Logoff.
-            ManagerConnection.Logoff();
+            managerConnection.Logoff();
         }
     }
 
