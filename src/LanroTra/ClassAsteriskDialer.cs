@@ -86,7 +86,7 @@ public static class ClassAsteriskDialer
     public static void PrepareTextBox(MovableTextBox textBoxTel)
     {
         textBoxTel.ButtonCustom.Image = ImageResources.tinyphone;
-        var item = new MenuItem(_Divers.Iif_langue(Globals.Langue, "Telephonic number dialing", "Composition du numéro de téléphone", "Marcado del numero de teléfono"), menuEvent);
+        var item = new MenuItem(_Divers.Iif_langue(Globals.Langue, "Telephonic number dialing", "Composition du numéro de téléphone", "Marcado del numero de teléfono"), MenuItemClick);
         textBoxTel.ContextMenu.MenuItems.AddRange(new MenuItem[]
                                                   {
                                                       new MenuItem("-")
@@ -100,7 +100,7 @@ public static class ClassAsteriskDialer
     /// <summary>
     /// The menu entry only opens the settings dialog and does not dial.
     /// </summary>
-    private static void menuEvent(object sender, EventArgs e)
+    private static void MenuItemClick(object sender, EventArgs e)
     {
         using var frmPrm = new Params();
         frmPrm.ShowDialog();
